@@ -60,6 +60,14 @@ namespace garmeFen {
 			return JArray.Parse(host.getDevices()).First(r => (int)r["id"] == id);
 		}
 
+		// Runs the message loop, so WinForms timers tick, until done or three seconds have passed.
+		static void pump(Func<bool> done) {
+			for(int i = 0; i < 30 && !done(); i++) {
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(100);
+			}
+		}
+
 		static List<string> logLines() {
 			return File.ReadAllLines(Path.Combine(folder, "log.txt")).ToList();
 		}
@@ -83,7 +91,7 @@ namespace garmeFen {
 		[Fact]
 		public void PageMessagesAreLogged() {
 			new WebHost(null).logger("hello");
-			Assert.EndsWith("INFO WebHost:hello", File.ReadAllLines(Path.Combine(folder, "log.txt")).Last());
+			Assert.EndsWith("INFO WebHost:hello", logLines().Last());
 		}
 
 		[Fact]
@@ -131,10 +139,7 @@ namespace garmeFen {
 			host.bindDevice("17", "1");
 			File.AppendAllText(Environment.GetEnvironmentVariable("PRESSES"), "17:2\n");
 			host.togglePolling();
-			for(int i = 0; i < 50 && (int)robot(host, 17)["key"] != 2; i++) {
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(100);
-			}
+			pump(() => (int)robot(host, 17)["key"] == 2);
 			host.togglePolling();
 			Assert.Equal(2, (int)robot(host, 17)["key"]);
 			Assert.True((bool)robot(host, 17)["bind"]);
@@ -156,10 +161,7 @@ namespace garmeFen {
 			Assert.Equal("Dongle is not connected", Assert.Throws<InvalidOperationException>(() => unconnected.scan()).Message);
 			int start = logLines().Count;
 			new WebHost(unconnected).togglePolling();
-			for(int i = 0; i < 20; i++) {
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(100);
-			}
+			pump(() => false);
 			Assert.Single(logLines().Skip(start), line => line.EndsWith("ERROR polling: Dongle is not connected"));
 			WebHost host = scanned("");
 			Assert.StartsWith("ERROR", Assert.ThrowsAny<Exception>(() => host.bindDevice("9", "1")).Message);
