@@ -30,7 +30,7 @@ namespace garmeFen
             var certificateGenerator = new X509V3CertificateGenerator();
 
             // Subject Public Key
-            var keyGenerationParameters = new KeyGenerationParameters(random, 1024);
+            var keyGenerationParameters = new KeyGenerationParameters(random, 2048);
             var keyPairGenerator = new RsaKeyPairGenerator();
             keyPairGenerator.Init(keyGenerationParameters);
             // The key pair is created first, because the public key is needed for both
@@ -62,7 +62,7 @@ namespace garmeFen
             certificateGenerator.SetNotBefore(notBefore);
 
             // Signature Algorithm
-            const string signatureAlgorithm = "SHA1withRSA";
+            const string signatureAlgorithm = "SHA256withRSA";
             // The signature algorithm must be set before Generate is called.
             certificateGenerator.SetSignatureAlgorithm(signatureAlgorithm);
 

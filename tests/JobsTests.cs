@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Pkcs;
 using System;
 using System.Collections.Generic;
@@ -119,6 +120,8 @@ namespace garmeFen {
 			Assert.Equal(kp.Private, store.GetKey("server").Key);
 			var certificate = store.GetCertificate("server").Certificate;
 			Assert.Equal("CN=localhost", certificate.SubjectDN.ToString());
+			Assert.Equal("SHA-256withRSA", certificate.SigAlgName);
+			Assert.Equal(2048, ((RsaKeyParameters)certificate.GetPublicKey()).Modulus.BitLength);
 			Assert.Contains(KeyPurposeID.IdKPServerAuth.Id, certificate.GetExtendedKeyUsage().Cast<object>().Select(o => o.ToString()));
 			using(FileStream stream = File.OpenRead(file)) {
 				Assert.ThrowsAny<Exception>(() => new Pkcs12Store(stream, "wrong".ToCharArray()));
