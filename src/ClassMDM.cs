@@ -1,6 +1,3 @@
-using System.Text.RegularExpressions;
-
-
 namespace garmeFen
 {
     /// <summary>
