@@ -83,10 +83,7 @@ namespace garmeFen
                 X509Extensions.ExtendedKeyUsage.Id, false, new ExtendedKeyUsage(KeyPurposeID.IdKPServerAuth) );
 
             // Generating the Certificate
-            var certificate = certificateGenerator.Generate(kp.Private);
-
-            //return the cert
-            return certificate;
+            return certificateGenerator.Generate(kp.Private);
 
         }
 
